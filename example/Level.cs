@@ -1,4 +1,4 @@
-// Plays one level, built in code as its scene would hold it, on typed lines.
+// Plays one level, built in code as its scene would be, on typed lines.
 using System;
 using UnityEngine;
 
@@ -85,6 +85,6 @@ public class Level
         }
     }
 
-    public override string ToString() => $"roll at {roll.transform.position} size {roll.transform.localScale.x:0.00} trail {roll.pathPositions.Count}"
-        + $" sound {roll.GetComponent<AudioSource>().isPlaying} camera {view.distance}";
+    public override string ToString() => $"roll {roll.transform.position} size {roll.transform.localScale.x:0.00} trail {roll.pathPositions.Count}"
+        + $" sound {roll.GetComponent<AudioSource>().isPlaying} camera {view.distance} marker shown {holder.target.GetComponent<MeshRenderer>().enabled}";
 }

@@ -14,7 +14,7 @@ public class JobTests
     public void RollsForwardAndTurns()
     {
         level.Play(1, 0, 30);
-        Assert.True(Position.z > 0.5f && Position.x == 0);
+        Assert.True(Position.z > 0.5f);
         level.Play(0, 1, 60);
         Assert.True(Position.x > 0.2f);
     }

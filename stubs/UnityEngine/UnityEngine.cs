@@ -1,4 +1,4 @@
-// Stand-in for the parts of Unity that the game calls: box colliders, bodies rolling on a floor at y = 0, no drawing.
+// Stand-in for the parts of Unity the game calls: box colliders, bodies rolling on a floor at y = 0, no drawing.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -161,7 +161,7 @@ public static class Physics
 {
     public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
     {
-        hitInfo = new RaycastHit();
+        hitInfo = default;
 
         foreach (var c in GameObject.FindObjectsOfType<Collider>())
         {
@@ -188,7 +188,7 @@ public static class Physics
             var w = (body.angularVelocity + body.torque * step) * (body.isKinematic ? 0 : 0.95f);
             var spin = Vector3.Dot(w, t.up);
 
-            body.torque = new Vector3();
+            body.torque = default;
             body.angularVelocity = t.up * spin + Vector3.up * w.y;
             body.velocity = Vector3.Cross(body.angularVelocity, Vector3.up) * (t.localScale.x / 2);
 
