@@ -1,4 +1,4 @@
-// Plays one level, built in code as its scene would be, on typed lines.
+// Plays one level, built in code, on typed lines.
 using System;
 using UnityEngine;
 

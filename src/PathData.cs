@@ -1,6 +1,5 @@
 using UnityEngine;
 
-[System.Serializable]
 public class PathData
 {
     public Vector3 position;

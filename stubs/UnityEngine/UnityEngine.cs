@@ -1,4 +1,4 @@
-// Stand-in for the parts of Unity the game calls: box colliders, bodies rolling on a floor at y = 0, no drawing.
+// Stand-in for the parts of Unity the game calls: box colliders, rolling on a floor at y = 0, no drawing.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -31,7 +31,7 @@ public struct Vector3(float x, float y, float z)
 
 public struct Quaternion(N.Quaternion q)
 {
-    private N.Quaternion q = N.Quaternion.Normalize(q);
+    private N.Quaternion q = q;
 
     public static Quaternion Euler(float x, float y, float z) => new(N.Quaternion.CreateFromYawPitchRoll(y * Mathf.Deg2Rad, x * Mathf.Deg2Rad, z * Mathf.Deg2Rad));
     public static Quaternion LookRotation(Vector3 forward, Vector3 up) => new(N.Quaternion.CreateFromRotationMatrix(N.Matrix4x4.CreateWorld(N.Vector3.Zero, -forward, up)));
