@@ -21,6 +21,7 @@ public class Level
     {
         GameObject.all.Clear();
         var scene = new GameObject().transform;
+        scene.position = new Vector3(0, 0, 50);
         new GameObject { tag = "Floor" }.AddComponent<Collider>().transform.localScale = new Vector3(40, 0, 40);
         new GameObject(scene).AddComponent<MeshFilter>().gameObject.AddComponent<ToiletRollPath>();
 

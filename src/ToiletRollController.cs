@@ -115,7 +115,7 @@ public class ToiletRollController : MonoBehaviour
 
         if(Physics.Raycast(ray, out hit, transform.localScale.x / 2) && hit.collider.CompareTag("Floor"))
         {
-            var pos = rb.position;
+            var pos = rb.position - transform.parent.position;
 
             if (pathPositions.Count <= 0 || Vector3.Distance(pos, pathPositions[pathPositions.Count - 1].position) > pathStepDistance)
             {
@@ -189,7 +189,7 @@ public class ToiletRollController : MonoBehaviour
     {
         if (pathPositions.Count > 0)
         {
-            var nextPos = pathPositions[pathPositions.Count - 1].position;
+            var nextPos = pathPositions[pathPositions.Count - 1].position + transform.parent.position;
 
             while (Vector3.Distance(rb.position, nextPos) <= backtrackDistanceThreshold)
             {
@@ -203,7 +203,7 @@ public class ToiletRollController : MonoBehaviour
                 if (pathPositions.Count <= 0)
                     break;
 
-                nextPos = pathPositions[pathPositions.Count - 1].position;
+                nextPos = pathPositions[pathPositions.Count - 1].position + transform.parent.position;
             }
 
             var toTarget = (rb.position - nextPos).normalized;

@@ -9,6 +9,7 @@ public class ToiletRollPath : MonoBehaviour
 
     public void GeneratePath(List<PathData> data, float width)
     {
+        Destroy(path);
         GetComponent<MeshFilter>().mesh = path = new Mesh();
 
         if (data.Count <= 1)

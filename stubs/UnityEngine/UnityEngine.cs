@@ -97,6 +97,9 @@ public class Component
     public T GetComponent<T>() => gameObject.GetComponent<T>();
     public T GetComponentInChildren<T>() => GetComponent<T>() ?? transform.children.Select(c => c.GetComponentInChildren<T>()).FirstOrDefault(c => c != null);
     public bool CompareTag(string tag) => gameObject.tag == tag;
+    public static void Destroy(Mesh mesh)
+    {
+    }
 }
 
 public class Transform : Component
