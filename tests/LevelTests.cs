@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-public class JobTests
+public class LevelTests
 {
     private Level level = new(false);
 
