@@ -1,4 +1,3 @@
-// Plays one level, built in code, on typed lines.
 using System;
 using UnityEngine;
 

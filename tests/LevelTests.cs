@@ -53,7 +53,7 @@ public class LevelTests
         level.Play(-1, 0, 10);
         Assert.True(Roll.pathPositions.Count < points && Size > size);
         level = new Level(true);
-        level.Play(1, 0, 60);
+        level.Play(1, 1, 60);
         level.Play(-1, 0, 1);
         level.Play(0, 0, 100);
         Assert.Empty(Roll.pathPositions);

@@ -1,4 +1,4 @@
-// Stand-in for the parts of Unity the game calls: box colliders, rolling on a floor at y = 0, no drawing.
+// Stand-in for the parts of Unity the game calls.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -199,7 +199,7 @@ public static class Physics
             {
                 t.position += body.velocity * step;
                 t.position.y = t.localScale.x / 2;
-                t.rotation = Quaternion.Euler(0, w.y * step / Mathf.Deg2Rad, 0) * t.rotation * Quaternion.Euler(0, spin * step / Mathf.Deg2Rad, 0);
+                t.rotation = Quaternion.Euler(0, w.y * step / Mathf.Deg2Rad, 0) * Quaternion.LookRotation(new Vector3(t.up.x, 0, t.up.z), t.forward) * Quaternion.Euler(-90, 180, 0) * Quaternion.Euler(0, spin * step / Mathf.Deg2Rad, 0);
             }
 
             foreach (var c in GameObject.FindObjectsOfType<Collider>().Where(c => c.isTrigger && Inside(c, t.position) && !Inside(c, before)))
